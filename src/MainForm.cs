@@ -509,7 +509,7 @@ namespace MuLauncher
                 {
                     using (TcpClient client = new TcpClient())
                     {
-                        var result = client.BeginConnect(SERVER_IP, SERVER_PORT, null, null);
+                        var result = client.BeginConnect(Environment.GetEnvironmentVariable("LAUNCHER_SERVER_IP") ?? SERVER_IP, SERVER_PORT, null, null);
                         // Waits at most 1.8 seconds. On timeout the TcpClient is disposed, which
                         // drops the pending connect, and the server is reported offline.
                         var success = result.AsyncWaitHandle.WaitOne(1800);
