@@ -43,8 +43,8 @@ namespace MuLauncher
             InitializeComponent();
             LoadSettings();
             // The server check runs on a pool thread, so opening the form does not wait on the
-            // network.
-            CheckServerOnlineAsync();
+            // network. It starts on Load, once the window exists to take its result.
+            this.Load += (s, e) => CheckServerOnlineAsync();
         }
 
         private void InitializeComponent()
