@@ -503,7 +503,7 @@ namespace MuLauncher
 
         private void CheckServerOnlineAsync()
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(delegate (object state) {
+            ThreadPool.QueueUserWorkItem(delegate {
                 bool isOnline = false;
                 try
                 {
@@ -538,7 +538,7 @@ namespace MuLauncher
                         lblServerStatus.ForeColor = Color.FromArgb(239, 68, 68);
                     }
                 });
-            }));
+            });
         }
     }
 }
